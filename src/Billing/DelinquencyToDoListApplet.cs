@@ -187,7 +187,7 @@ namespace Welririx.Billing
             // SortProviderAs.
             gAccounts.SortColumn = "DELINQUENTAccountNumber";
             gAccounts.SortAscending = true;
-            FreeFormPager l_FFPAccounts = null;
+            FreeFormPager l_FFPAccounts = new FreeFormPager();
             IAccountCollection l_Accounts = NewComponent(m_ACCOUNTSMoniker, CurrentUser) as IAccountCollection;
             if(l_Accounts!=null)
             {
@@ -208,9 +208,6 @@ namespace Welririx.Billing
                 }
                 finally
                 {
-                    // If LoadTheDelinquentAccounts throws before it sets the pager, the pager is
-                    // still null and this line throws NullReferenceException from within the
-                    // finally block.
                     l_FFPAccounts.EnableAutoPage();
                 }
             }
