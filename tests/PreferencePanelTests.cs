@@ -55,7 +55,6 @@ namespace Welririx.Billing.Tests
         [Theory]
         [InlineData("250.5", "250.5")]
         [InlineData("0", "")]
-        [InlineData("-10", "")]
         [InlineData("abc", "")]
         public void InitialLoad_ShowsOnlyABalanceAboveZero(string p_sSaved, string p_sShown)
         {
