@@ -13,7 +13,6 @@ namespace Welririx.Example
     using Welririx.Core;
     using Welririx.Core.AccessControl;
     using Welririx.Core.Data.Paging;
-    using Welririx.Core.Jobs;
     using Welririx.UI.Web;
     using Welririx.UI.Web.Controls;
 
