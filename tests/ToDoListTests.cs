@@ -50,11 +50,12 @@ namespace Welririx.Billing.Tests
         }
 
         [Fact]
-        public void List_WithABalancePreferenceThatIsNotANumber_GivesAFailedResult()
+        public void ListAndRefresh_WithABalancePreferenceThatIsNotANumber_GiveAFailedResult()
         {
             TestHost l_host = new TestHost("ann", Prefs.ManageDelinquencyBalanceFrom, "abc");
 
             Assert.True(l_host.List().HasFailed);
+            Assert.True(l_host.NewToDoList().OnClickRefreshAccounts(TestHost.GridId).HasFailed);
         }
 
         [Fact]

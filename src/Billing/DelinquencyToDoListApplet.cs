@@ -295,9 +295,7 @@ namespace Welririx.Billing
                         }
                         else
                         {
-                        // Here the result is assigned, not added, so any failure from the route
-                        // and cycle load above is replaced by the AddData result.
-                        l_result = ((GridState)grid).AddData(FFPAccounts, false, false);
+                        l_result += ((GridState)grid).AddData(FFPAccounts, false, false);
                         FFPAccounts.SetClean();
                         ((GridState)grid).Refresh(true);
                     }
@@ -442,7 +440,14 @@ namespace Welririx.Billing
                     // The component is not null-checked here. A null component reaches
                     // LoadTheDelinquentAccounts and fails when the load is called on it.
                     IAccountCollection l_Accounts = NewComponent(m_ACCOUNTSMoniker, CurrentUser) as IAccountCollection;
-                    l_result += LoadTheDelinquentAccounts(l_Accounts, out l_FFPAccounts);
+                    try
+                    {
+                        l_result += LoadTheDelinquentAccounts(l_Accounts, out l_FFPAccounts);
+                    }
+                    catch (Exception e)
+                    {
+                        l_result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, e);
+                    }
                     if (l_result.IsSuccess)
                     {
                         l_FFPAccounts.AfterPage += new EventHandler<PagerEventArgs>(AfterDataSourcePage);
