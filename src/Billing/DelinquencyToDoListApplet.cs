@@ -14,7 +14,6 @@ namespace Welririx.Billing
     using Welririx.UI.Web.Events;
     using System.Collections.Generic;
     using Welririx.Core.Logging;
-    using Welririx.Core.Prefs;
 
     /// <summary>
     /// ManageDelinquencyApplet - To Do List
@@ -869,16 +868,16 @@ namespace Welririx.Billing
         {
             // The view preference picks at most one of Assigned, Supervisor or Responsible. Any
             // other value, or none, passes all three flags as false.
-            string l_pView = ((ObjectPreferences)CurrentUser.Preferences).Get(EditMyWelririxDelinquencyApplet.ManageDelinquencyPreferenceView) as string;
+            string l_pView = CurrentUser.Preferences.Get(EditMyWelririxDelinquencyApplet.ManageDelinquencyPreferenceView) as string;
             bool l_bAssigned = l_pView == "Assigned";
             bool l_bSupervisor = l_pView == "Supervisor";
             bool l_bResponsible = l_pView == "Responsible";
-            string l_pScheme = ((ObjectPreferences)CurrentUser.Preferences).Get(EditMyWelririxDelinquencyApplet.ManageDelinquencyScheme) as string;
-            string l_pMilestone = ((ObjectPreferences)CurrentUser.Preferences).Get(EditMyWelririxDelinquencyApplet.ManageDelinquencyMilestone) as string;
-            string l_pCycle = ((ObjectPreferences)CurrentUser.Preferences).Get(EditMyWelririxDelinquencyApplet.ManageDelinquencyCycle) as string;
-            string l_pClass = ((ObjectPreferences)CurrentUser.Preferences).Get(EditMyWelririxDelinquencyApplet.ManageDelinquencyClass) as string;
-            string l_pBalanceFrom = ((ObjectPreferences)CurrentUser.Preferences).Get(EditMyWelririxDelinquencyApplet.ManageDelinquencyBalanceFrom) as string;
-            string l_pBalanceTo = ((ObjectPreferences)CurrentUser.Preferences).Get(EditMyWelririxDelinquencyApplet.ManageDelinquencyBalanceTo) as string;
+            string l_pScheme = CurrentUser.Preferences.Get(EditMyWelririxDelinquencyApplet.ManageDelinquencyScheme) as string;
+            string l_pMilestone = CurrentUser.Preferences.Get(EditMyWelririxDelinquencyApplet.ManageDelinquencyMilestone) as string;
+            string l_pCycle = CurrentUser.Preferences.Get(EditMyWelririxDelinquencyApplet.ManageDelinquencyCycle) as string;
+            string l_pClass = CurrentUser.Preferences.Get(EditMyWelririxDelinquencyApplet.ManageDelinquencyClass) as string;
+            string l_pBalanceFrom = CurrentUser.Preferences.Get(EditMyWelririxDelinquencyApplet.ManageDelinquencyBalanceFrom) as string;
+            string l_pBalanceTo = CurrentUser.Preferences.Get(EditMyWelririxDelinquencyApplet.ManageDelinquencyBalanceTo) as string;
 
             // Blank or missing balance preferences become 0.00; any other text goes through
             // decimal.Parse, so a saved value that does not parse throws FormatException here
