@@ -68,8 +68,7 @@ namespace Welririx.Billing
 
         public Result InitView(object key)
         {
-            Result l_result = Result.Success;
-            return l_result;
+            return Result.Success;
         }
 
         #endregion
@@ -308,36 +307,30 @@ namespace Welririx.Billing
         /// </summary>
         public Result InitializeToDoListGrid(Grid p_grid, IAccessUser p_user, StringDictionary p_parameters)
         {
-            Result l_result = Result.Success;
             // The caller's original grid ID is saved before the ID is overwritten, so OnPopupClose
             // can find the grid state again after a child applet closes.
             SaveStateValue(m_SVGridId, p_grid.ID);
-            Grid l_grid = p_grid;
             // The grid is renamed to a fixed ID, and its columns are cleared so a repeated call
             // does not add the columns twice.
-            l_grid.ID = "grdDelinquentAccounts";
-            l_grid.Columns.Clear();
-            l_grid.MultiSelect = true;
-            l_grid.CanSort = true;
-            l_grid.KeyColumn = "DELINQUENTACCOUNT";
-            l_result = InitDelinquencyAccountsGrid(l_grid);
-
-            return l_result;
+            p_grid.ID = "grdDelinquentAccounts";
+            p_grid.Columns.Clear();
+            p_grid.MultiSelect = true;
+            p_grid.CanSort = true;
+            p_grid.KeyColumn = "DELINQUENTACCOUNT";
+            return InitDelinquencyAccountsGrid(p_grid);
         }
         /// <summary>
         /// Validate the changes - Data validation is in other appplets
         /// </summary>
         public Result OnValidate()
         {
-            Result l_result = Result.Success;
-            return l_result;
+            return Result.Success;
         }
         /// <summary>
         /// Populate the Action Menu Commands
         /// </summary>
         public Result PopulateToDoListActionCommands(MenuCommandCollection p_commands)
         {
-            Result l_result = Result.Success;
             p_commands.Add(new MenuCommand("Decrement Delinquency", "OnClickDecrement"));
             p_commands.Add(new MenuCommand("Increment Delinquency", "OnClickIncrement"));
             p_commands.Add(new MenuCommand("Hold at Current Level", "OnClickHold"));
@@ -346,7 +339,7 @@ namespace Welririx.Billing
             p_commands.Add(new MenuCommand("Resolve", "OnClickResolve"));
             p_commands.Add(new MenuCommand("Transfer", "OnClickTransfer"));
             p_commands.Add(new MenuCommand("Refresh", "OnClickRefreshAccounts"));
-            return l_result;
+            return Result.Success;
         } 
 
         /// <summary>
