@@ -182,15 +182,15 @@ namespace Welririx.Billing
         /// <summary>
         /// Stores the control's value as text; the balance check used on load is not applied here.
         /// </summary>
-        private void StorePreferenceForControl(Dictionary<string, object> prefs, string controlId, string perferenceIdentifier)
+        private void StorePreferenceForControl(Dictionary<string, object> prefs, string controlId, string preferenceIdentifier)
         {
             string selectedValue = Converter.CastToString(GetControlValContaining(controlId));
 
             if (selectedValue != null)
-                if (prefs.ContainsKey(perferenceIdentifier))
-                    prefs[perferenceIdentifier] = selectedValue;
+                if (prefs.ContainsKey(preferenceIdentifier))
+                    prefs[preferenceIdentifier] = selectedValue;
                 else
-                    prefs.Add(perferenceIdentifier, selectedValue);
+                    prefs.Add(preferenceIdentifier, selectedValue);
         }
     }
 }
