@@ -25,10 +25,10 @@ namespace Welririx.Billing
         /// </summary>
         protected override Result InitialLoad()
         {
-            ((Welririx.UI.Web.Controls.EditBox)FindControl("eb_DashboardTitle")).Text = _config.Title;
-            ((Welririx.UI.Web.Controls.EditBox)FindControl("eb_DashboardRefresh")).Text = _config.RefreshRate.ToString();
+            ((EditBox)FindControl("eb_DashboardTitle")).Text = _config.Title;
+            ((EditBox)FindControl("eb_DashboardRefresh")).Text = _config.RefreshRate.ToString();
 
-            Welririx.UI.Web.Controls.DropDownBox ddb = FindControl<DropDownBox>(ViewDropDown);
+            DropDownBox ddb = FindControl<DropDownBox>(ViewDropDown);
             if (ddb != null)
             {
                 // Pending choices take precedence over saved ones, so the user's unsaved selection
